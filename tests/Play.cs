@@ -50,6 +50,17 @@ static class Play
         return go;
     }
 
+    /// <summary>Frees the ally in a cage placed beside the player and waits until it is attached.</summary>
+    public static AllyController Free(string cage)
+    {
+        var script = Place(cage, -2, -2.5f).GetComponent<CageScript>();
+        var ally = script.AllyTrappedInMe.GetComponent<AllyController>();
+        Hold(0.05f);
+        script.TakeDamage(1f);
+        Until(() => ally.CurrentState == AllyController.AllyState.attached, 3);
+        return ally;
+    }
+
     public static List<T> All<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().ToList();
 
     public static bool Named(string name) => All<GameObject>().Any(g => g.name == name);

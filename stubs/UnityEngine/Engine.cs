@@ -29,6 +29,12 @@ namespace UnityEngine
         public static void Load(Action buildScene)
         {
             build = buildScene;
+            frame = 0;
+            Rebuild();
+        }
+
+        static void Rebuild()
+        {
             foreach (var go in scene.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
             scene.Clear();
             pending.Clear();
@@ -72,7 +78,7 @@ namespace UnityEngine
                 DestroyNow(p.obj);
             }
             frame++;
-            if (reload) Load(build);
+            if (reload) Rebuild();
         }
 
         static List<MonoBehaviour> Behaviours() => scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();

@@ -12,7 +12,7 @@ namespace UnityEngine
         static int lastId;
         internal readonly int id = ++lastId;
         internal bool destroyed;
-        public string name;
+        public virtual string name { get; set; }
 
         // As in Unity, a destroyed object compares equal to null.
         static bool Gone(Object o) => o is null || o.destroyed;
@@ -145,6 +145,7 @@ namespace UnityEngine
     {
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
+        public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
