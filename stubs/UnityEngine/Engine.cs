@@ -46,13 +46,12 @@ namespace UnityEngine
         /// <summary>Takes a prefab out of the scene (never started, updated, found or touched); a name makes Resources.Load find it.</summary>
         public static GameObject Asset(GameObject prefab, string resourceName = null)
         {
-            void Mark(GameObject g)
+            void TakeOut(GameObject g)
             {
-                g.isAsset = true;
                 scene.Remove(g);
-                foreach (var c in g.transform.children) Mark(c.gameObject);
+                foreach (var c in g.transform.children) TakeOut(c.gameObject);
             }
-            Mark(prefab);
+            TakeOut(prefab);
             if (resourceName != null) resources[resourceName] = prefab;
             return prefab;
         }

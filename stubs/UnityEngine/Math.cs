@@ -10,7 +10,6 @@ namespace UnityEngine
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 up => new Vector2(0, 1);
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator *(Vector2 a, float f) => new Vector2(a.x * f, a.y * f);
         public static Vector2 operator /(Vector2 a, float f) => new Vector2(a.x / f, a.y / f);
         public static bool operator ==(Vector2 a, Vector2 b) => a.x == b.x && a.y == b.y;
@@ -73,7 +72,6 @@ namespace UnityEngine
         static System.Random rng = new System.Random(1);
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static float value => (float)rng.NextDouble();
-        public static float Range(float min, float max) => min + value * (max - min);
         public static int Range(int min, int max) => max > min ? rng.Next(min, max) : min;
         public static Vector2 insideUnitCircle
         {
@@ -87,7 +85,7 @@ namespace UnityEngine
         {
             get
             {
-                float z = Range(-1f, 1f), a = value * 2 * MathF.PI, r = MathF.Sqrt(1 - z * z);
+                float z = value * 2 - 1, a = value * 2 * MathF.PI, r = MathF.Sqrt(1 - z * z);
                 return new Vector3(MathF.Cos(a) * r, MathF.Sin(a) * r, z);
             }
         }

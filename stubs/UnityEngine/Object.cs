@@ -21,7 +21,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => !Gone(o);
         public override bool Equals(object o) => base.Equals(o);
         public override int GetHashCode() => base.GetHashCode();
-        public override string ToString() => name;
 
         public static void Destroy(Object obj, float t = 0f) => Host.Destroy(obj, t);
 
@@ -91,7 +90,6 @@ namespace UnityEngine
     {
         public int layer;
         internal readonly List<Component> components = new List<Component>();
-        internal bool isAsset;
         public Transform transform { get; }
 
         public GameObject(string name)

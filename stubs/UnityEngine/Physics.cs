@@ -61,10 +61,10 @@ namespace UnityEngine
         static readonly HashSet<int> ignored = new HashSet<int>();
         static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
-        public static void IgnoreLayerCollision(int a, int b, bool ignore = true)
+        public static void IgnoreLayerCollision(int a, int b)
         {
-            foreach (var key in new[] { a * 32 + b, b * 32 + a })
-                if (ignore) ignored.Add(key); else ignored.Remove(key);
+            ignored.Add(a * 32 + b);
+            ignored.Add(b * 32 + a);
         }
 
         static bool Collide(Collider2D a, Collider2D b) => !ignored.Contains(a.gameObject.layer * 32 + b.gameObject.layer);
