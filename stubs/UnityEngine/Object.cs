@@ -51,7 +51,6 @@ namespace UnityEngine
             var root = Copy((GameObject)(Object)original, null);
             root.name += "(Clone)";
             foreach (var (from, to) in pairs) CopyFields(from, to, map);
-            root.transform.position = ((GameObject)(Object)original).transform.position;
             return (T)(Object)root;
         }
 
