@@ -98,9 +98,7 @@ public static class Scene
         var go = Thing(name, "Cage");
         Box(go, 1, 1);
         Body(go, false);
-        var feet = new GameObject("feet") { layer = go.layer };
-        feet.transform.parent = go.transform;
-        feet.transform.localPosition = new Vector3(0, -0.55f, 0);
+        var feet = Thing("feet", "Cage", go.transform, 0, -0.55f);
         Box(feet, 0.8f, 0.1f, true);
         var ally = Thing(name.Replace("Caged", ""), "Ally", go.transform);
         Body(ally, true);
@@ -202,9 +200,7 @@ public static class Scene
         var player = Thing("TestMans", "Player");
         Box(player, 1, 1);
         Body(player, false, 2, 3);
-        var feet = new GameObject("feet");
-        feet.transform.parent = player.transform;
-        feet.transform.localPosition = new Vector3(0, -0.55f, 0);
+        var feet = Thing("feet", "Player", player.transform, 0, -0.55f);
         var peach = Effect("PeachFloatParticle");
         Add<ParticleSystem>(peach);
         Add<PlayerController>(player, p =>
