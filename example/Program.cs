@@ -1,6 +1,7 @@
 // Stands in for the Unity player: loads the scene, runs the frame loop at 60 frames a second with the
 // keys given on the command line, and prints what the screen shows and which sounds play.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -16,15 +17,13 @@ public static class Program
         CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
         int wave = 0, seed = 1;
         bool afk = false;
-        var steps = args.ToList();
-        for (int i = 0; i < steps.Count; i++)
+        var steps = new List<string>();
+        for (int i = 0; i < args.Length; i++)
         {
-            if (steps[i] == "--afk") afk = true;
-            else if (steps[i] == "--wave") wave = int.Parse(steps[i + 1]);
-            else if (steps[i] == "--seed") seed = int.Parse(steps[i + 1]);
-            else continue;
-            steps.RemoveRange(i, steps[i] == "--afk" ? 1 : 2);
-            i--;
+            if (args[i] == "--afk") afk = true;
+            else if (args[i] == "--wave") wave = int.Parse(args[++i]);
+            else if (args[i] == "--seed") seed = int.Parse(args[++i]);
+            else steps.Add(args[i]);
         }
         UnityEngine.Random.InitState(seed);
         Host.Load(() => Scene.Build(wave, afk));

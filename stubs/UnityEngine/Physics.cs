@@ -91,7 +91,8 @@ namespace UnityEngine
         /// <summary>One step a frame: bodies fall and land, then contacts that begin are reported.</summary>
         internal static void Step()
         {
-            var colliders = Colliders();
+            // Each collider with the body that carries it, found once a step.
+            var colliders = Colliders().Select(c => (c, body: c.Body)).ToList();
             foreach (var body in Host.scene.SelectMany(g => g.components).OfType<Rigidbody2D>().Where(b => !b.isKinematic).ToList())
             {
                 body.velocity.y += Gravity * body.gravityScale * Time.deltaTime;
@@ -102,10 +103,9 @@ namespace UnityEngine
                 // Comes down onto a solid collider that no dynamic body carries: stop on top of it.
                 var b = box.bounds;
                 float? top = null;
-                foreach (var c in colliders)
+                foreach (var (c, carrier) in colliders)
                 {
                     var cb = c.bounds;
-                    var carrier = c.Body;
                     if (c.isTrigger || c.gameObject == body.gameObject || !Collide(box, c) || carrier != null && !carrier.isKinematic) continue;
                     if (b.min.x < cb.max.x && b.max.x > cb.min.x && b.min.y < cb.max.y && b.max.y > cb.min.y && before >= cb.max.y - StepUp)
                         top = System.Math.Max(top ?? cb.max.y, cb.max.y);
@@ -116,7 +116,7 @@ namespace UnityEngine
             }
 
             var now = new HashSet<(Collider2D, Collider2D)>();
-            var list = colliders.Where(c => !c.gameObject.destroyed).Select(c => (c, body: c.Body, bounds: c.bounds)).ToList();
+            var list = colliders.Select(x => (x.c, x.body, bounds: x.c.bounds)).ToList();
             for (int i = 0; i < list.Count; i++)
                 for (int j = i + 1; j < list.Count; j++)
                 {
