@@ -27,7 +27,7 @@ public class AllyPurpleonian : AllyController
         // rest, then 0.8 seconds of firing.
         if (fTimeUntilNextLightning < 0)
         {
-            if (lightningTarget == null)
+            if (lightningTarget == null && CurrentState == AllyState.attached)
             {
                 lightningTarget = PickSomethingToShootAt();
             }

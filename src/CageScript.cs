@@ -36,6 +36,11 @@ public class CageScript : EnemyFloating
 
     public override void Died()
     {
+        // A second hit before the end-of-frame Destroy must not pop the cage again.
+        if (bHandledDead)
+            return;
+        bHandledDead = true;
+
         for (int i = 0; i < 9; i++)
         {
             GameObject newShrapnel = (GameObject)Instantiate(CageShrapnel);

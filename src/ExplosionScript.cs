@@ -19,8 +19,6 @@ public class ExplosionScript : MonoBehaviour
 	{
 		SpriteRenderer sr  = GetComponent<SpriteRenderer>();
 		
-		// Life drops twice per frame, here and again after the sprite swap, so it lasts about half
-		// of fLifeTime.
 		fLifeTime -= Time.deltaTime;
 		
 		if (fLifeTime < 0)
@@ -48,8 +46,6 @@ public class ExplosionScript : MonoBehaviour
 			transform.position = p;
 		}
 			
-		
-		fLifeTime -= Time.deltaTime;
 		
 		if (fLifeTime < 0)
 		{

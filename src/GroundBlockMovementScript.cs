@@ -27,13 +27,13 @@ public class GroundBlockMovementScript : MonoBehaviour
 	void Update ()
 	{
 		Vector3 pos = this.transform.position;
-		// Uses fixedDeltaTime inside Update, so scroll distance is per frame, not per second.
-		pos.x -= mcs.GetGroundMoveSpeed()  * (Time.fixedDeltaTime);
+		// Scrolls GetGroundMoveSpeed units per second, whatever the frame rate.
+		pos.x -= mcs.GetGroundMoveSpeed()  * (Time.deltaTime);
 		
 		if (!bMadeFirstMove)
 		{
 			//small hack, extra increment to make them collide/stack flush with the ground
-			pos.x -= mcs.GetGroundMoveSpeed()  * (Time.fixedDeltaTime);
+			pos.x -= mcs.GetGroundMoveSpeed()  * (Time.deltaTime);
 			bMadeFirstMove=true;
 		}
 		

@@ -42,9 +42,11 @@ public class HurtTrigger : MonoBehaviour
 	
 	void HandleTouchPlayer(Collider2D other)
 	{
-		// The delay is set but never checked here, so every touch still deals damage.
+		// A touch within DelayBetweenFiring of the last one does nothing.
 		if (m_fFireDelay <= 0)
 			m_fFireDelay = DelayBetweenFiring;
+		else
+			return;
 
 		PlayerController pc = other.GetComponent<PlayerController>();
 		

@@ -98,17 +98,25 @@ public class MasterControllerScript : MonoBehaviour {
                 Destroy(playerScript.gameObject);
             }
             Destroy(playerScript);
-            // A new player is only instantiated when an old one existed. Otherwise the lookup
-            // below must find an existing object named TestMans.
+            // A new player is only instantiated when an old one existed, and is taken directly,
+            // since the old one keeps the name until its Destroy at the end of the frame.
+            // Otherwise the lookup below must find an existing object named TestMans.
             GameObject newPlayerObject = GameObject.Instantiate(PlayerPrefab);
             newPlayerObject.name = "TestMans";
+            this.playerScript = newPlayerObject.GetComponent<PlayerController>();
         }
-        this.playerScript = GameObject.Find("TestMans").GetComponent<PlayerController>();
+        else
+        {
+            this.playerScript = GameObject.Find("TestMans").GetComponent<PlayerController>();
+        }
         // The count is reset to 0 rather than a negative value, so the first block after a respawn
         // already goes through wave spawning with no safe run.
         this.iWhatWaveIsIt = 1;
         this.iScore = 0;
         this.iBlockCountThisWave = 0;
+        this.bIsBonusStage = false;
+        this.bIsBossStage = false;
+        this.ActiveBoss = null;
     }
 
     /// <summary>

@@ -69,7 +69,7 @@ public class Projectile : MonoBehaviour
         }
         if( fAnimTimer > 0 )
             return;
-        if (currentSpriteCollection == null)
+        if (currentSpriteCollection == null || currentSpriteCollection.Count() == 0)
             return;
         if (iSpriteIndex >= currentSpriteCollection.Count())
         {

@@ -47,12 +47,17 @@ public class JobTests
     {
         Play.Start();
         var first = Play.All<GroundBlockMovementScript>();
-        Play.Hold(7);
+        Play.Hold(8);
         Assert.All(first, b => Assert.True(b == null));
         Assert.True(Play.Until(() => Play.All<AlartScript>().Any(a => a.GetComponentInParent<GroundBlockMovementScript>() != null), 30));
         var blocks = Play.All<GroundBlockMovementScript>();
         Assert.Contains(blocks, b => b.transform.position.x > 20);
         Assert.All(blocks, b => Assert.True(b.transform.position.x >= -13));
+        // GetGroundMoveSpeed is in units per second.
+        var block = blocks.First(b => b.transform.position.x > 0 && b.bMadeFirstMove);
+        float x = block.transform.position.x;
+        Play.Hold(1);
+        Assert.Equal(x - 5, block.transform.position.x, 3);
     }
 
     [Fact]
@@ -108,6 +113,10 @@ public class JobTests
         Assert.Contains("wavShotHitAThing", Play.Sounds);
         Assert.Equal(200, mcs.iScore);
         Assert.Equal(LayerMask.NameToLayer("NoCollide"), tank.gameObject.layer);
+        var bare = Play.Place(Play.Player.Attack.ProjectileToFire, -8, 5).GetComponent<Projectile>();
+        (bare.idleSprites, bare.fSpeed) = (new Sprite[0], 6);
+        Play.Hold(0.5f);
+        Assert.Equal(-5f, bare.transform.position.x, 3);
     }
 
     [Fact]
@@ -136,7 +145,7 @@ public class JobTests
     [Fact]
     public void Enemies()
     {
-        Play.Start(7, afk: true);
+        Play.Start(11, afk: true);
         var kinds = new[] { "enemy_spike_wall", "enemy_tank", "enemy_chopper", "enemy_robot", "enemy_mortar", "enemy_jet" };
         var seen = new System.Collections.Generic.HashSet<string>();
         bool marker = false, fired = false, moved = false;
@@ -207,6 +216,12 @@ public class JobTests
         Assert.Same(Play.Player.transform, ally.transform.parent);
         Play.Hold(0.5f, KeyCode.Space);
         Assert.True(Play.Named("ally_shot(Clone)"));
+        var twice = Play.Place("CagedCrab", 4, 3).GetComponent<CageScript>();
+        Play.Hold(1 / 60f);
+        int cages = mcs.ActiveCages;
+        twice.TakeDamage(1f);
+        twice.TakeDamage(1f);
+        Assert.Equal(cages - 1, mcs.ActiveCages);
     }
 
     [Fact]
@@ -256,6 +271,7 @@ public class JobTests
     public void BossStage()
     {
         var mcs = Play.Start(9);
+        Play.Free("CagedPoot");
         Assert.True(Play.Until(() => mcs.ActiveBoss != null, 10));
         var boss = mcs.ActiveBoss.GetComponent<BossNose>();
         Assert.Contains("WARNING!", Host.Texts);
@@ -324,9 +340,9 @@ public class JobTests
         Assert.Equal(new[] { 1, 0, 1 }.Select(i => alart.alartSprites[i]), new[] { 6, 12, 18 }.Select(i => sprites[i]));
         Assert.NotEqual(sprites[6], sprites[5]);
         Assert.Contains(boom.GetComponent<SpriteRenderer>().sprite, boom.FoomSprites);
-        Play.Hold(0.2f);
+        Play.Hold(0.65f);
         Assert.False(boom.GetComponent<SpriteRenderer>().enabled);
-        Play.Hold(1.9f);
+        Play.Hold(1.45f);
         Assert.True(text.transform.position.y > 3.5f);
         Assert.InRange(text.color.a, 0.4f, 0.6f);
         Play.Hold(0.6f);

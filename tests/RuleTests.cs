@@ -224,4 +224,17 @@ public class RuleTests
         bombed.BombedOut();
         Assert.Single(Play.All<ExplosionScript>());
     }
+
+    [Fact]
+    public void ARespawnTakesTheNewPlayerAndEndsTheStage()
+    {
+        var mcs = Play.Start(9);
+        Assert.True(Play.Until(() => mcs.ActiveBoss != null, 10));
+        var old = Play.Player;
+        mcs.SpawnNewPlayer();
+        Play.Hold(1 / 60f);
+        Assert.True(old == null && mcs.playerScript != null);
+        Assert.True(mcs.ActiveBoss == null);
+        Assert.Equal((1, 5f), (mcs.iWhatWaveIsIt, mcs.GetGroundMoveSpeed()));
+    }
 }
