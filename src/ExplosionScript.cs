@@ -45,12 +45,5 @@ public class ExplosionScript : MonoBehaviour
 			p.y += (-.1f + .2f*Random.value);
 			transform.position = p;
 		}
-			
-		
-		if (fLifeTime < 0)
-		{
-			sr.enabled = false;
-		}
-
 	}
 }
