@@ -82,7 +82,7 @@ public class BossNose : EnemyController
         {
             for (int i=0;i<20;i++)
             {
-                GameObject newParticle  = (GameObject)GameObject.Instantiate(ParticleOnTurretsFromDamageTransfer);
+                GameObject newParticle  = GameObject.Instantiate(ParticleOnTurretsFromDamageTransfer);
                 Vector3 vPos            = transform.position;
                 vPos.x += UnityEngine.Random.value * 3f;
                 vPos.y += -2f + UnityEngine.Random.value * 4f;
@@ -119,7 +119,7 @@ public class BossNose : EnemyController
             EnemyController ec = targGun.GetComponent<EnemyController>();
             ec.TakeDamage(fDamage);
 
-            GameObject newParticle = (GameObject)GameObject.Instantiate(ParticleOnTurretsFromDamageTransfer);
+            GameObject newParticle = GameObject.Instantiate(ParticleOnTurretsFromDamageTransfer);
             newParticle.transform.position = ec.transform.position;
             GameObject.Destroy(newParticle, 2);
 

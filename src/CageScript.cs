@@ -43,7 +43,7 @@ public class CageScript : EnemyFloating
 
         for (int i = 0; i < 9; i++)
         {
-            GameObject newShrapnel = (GameObject)Instantiate(CageShrapnel);
+            GameObject newShrapnel = Instantiate(CageShrapnel);
             newShrapnel.transform.position = transform.position;
             Rigidbody2D rb = newShrapnel.GetComponent<Rigidbody2D>();
             rb.AddForce(Random.insideUnitCircle * (Random.value * 700f + 800f));

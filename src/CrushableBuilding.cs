@@ -40,7 +40,7 @@ public class CrushableBuilding : MonoBehaviour
             vPos.x -= 1f;
             for (int i = 0; i < 4; i++)
             {
-                GameObject newParticle = (GameObject)GameObject.Instantiate(CrushedParticle);
+                GameObject newParticle = GameObject.Instantiate(CrushedParticle);
                 newParticle.transform.position = vPos;
                 vPos.x += 0.5f;
                 vPos.y += -0.2f + 0.4f * Random.value;
@@ -50,7 +50,7 @@ public class CrushableBuilding : MonoBehaviour
         }
         else
         {
-            GameObject newParticle = (GameObject)GameObject.Instantiate(CrushedParticle);
+            GameObject newParticle = GameObject.Instantiate(CrushedParticle);
             newParticle.transform.position = vPos;
             vPos.x += 0.5f;
             vPos.y += -0.2f + 0.4f * Random.value;

@@ -11,7 +11,7 @@ public class EnemyJet : EnemyController
 	{
 		base.Start();
 		// The warning marker is created at spawn, even if the jet never ends up showing it.
-		m_alart = Instantiate(ALART) as GameObject;
+		m_alart = Instantiate(ALART);
 		vAlartPos = Vector3.zero;
 	}
 	

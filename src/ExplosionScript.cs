@@ -34,7 +34,7 @@ public class ExplosionScript : MonoBehaviour
 		{
 			// A new random sprite, angle and jitter of up to 0.1 units every 0.1 seconds.
 			fFrameTime = .1f;
-			sr.sprite =  FoomSprites[(int)Random.Range(0, FoomSprites.Length)];
+			sr.sprite =  FoomSprites[Random.Range(0, FoomSprites.Length)];
 			
 			Vector3 angles = transform.rotation.eulerAngles;
 			angles.z = Random.value*360;

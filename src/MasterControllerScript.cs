@@ -194,7 +194,7 @@ public class MasterControllerScript : MonoBehaviour {
         Vector2 vPlacementPos = new Vector2 (0.1f, -4.0f); //start place a little more left
         for(var i = 0; i < 12; i++)
         {
-            var newBlock = GameObject.Instantiate(this.GroundBlockTypePrefabs[0]) as GameObject;
+            var newBlock = GameObject.Instantiate(this.GroundBlockTypePrefabs[0]);
             newBlock.transform.position = vPlacementPos;
             vPlacementPos.x+=2.0f;
             LastPlacedBlock = newBlock.GetComponent<GroundBlockMovementScript>();
@@ -212,9 +212,9 @@ public class MasterControllerScript : MonoBehaviour {
         if (iWhatWaveIsIt >= 1 && iWhatWaveIsIt < 9)
         {
             GameObject goSprites = GameObject.Find("WaveInfoSprite");
-            SpriteRenderer spriteRenderer = goSprites.GetComponent<SpriteRenderer>() as SpriteRenderer;
+            SpriteRenderer spriteRenderer = goSprites.GetComponent<SpriteRenderer>();
             spriteRenderer.enabled = true;
-            WaveInfoManager waveManager = goSprites.GetComponent<WaveInfoManager>() as WaveInfoManager;
+            WaveInfoManager waveManager = goSprites.GetComponent<WaveInfoManager>();
             spriteRenderer.sprite = waveManager.WaveInfoSprites[iWhatWaveIsIt - 1];
         }
     }
@@ -237,7 +237,7 @@ public class MasterControllerScript : MonoBehaviour {
         else
         {//otherwise, hide wave info
             GameObject goSprites = GameObject.Find("WaveInfoSprite");
-            SpriteRenderer spriteRenderer = goSprites.GetComponent<SpriteRenderer>() as SpriteRenderer;
+            SpriteRenderer spriteRenderer = goSprites.GetComponent<SpriteRenderer>();
             spriteRenderer.enabled = false;
         }
         // Attract mode always lays safe ground and never counts blocks, so waves do not progress
@@ -299,7 +299,7 @@ public class MasterControllerScript : MonoBehaviour {
         // The ground line sits at -4 with a jitter of plus or minus 0.05, so y falls in [-4.05,
         // -3.95) before the prefab's own offset is added.
         newBlockPosition.y = -4 + Random.value * .1f - .05f; //set the new position so any new gound spawns on the new ground line -- these are the magic {offscreen} numbers;
-        var newBlock = GameObject.Instantiate(this.GroundBlockTypePrefabs[iBlockID]) as GameObject;
+        var newBlock = GameObject.Instantiate(this.GroundBlockTypePrefabs[iBlockID]);
         GroundBlockMovementScript newGroundScript = newBlock.GetComponent<GroundBlockMovementScript>();
         newBlockPosition.x += (newGroundScript.WidthInUnits * .5f); //this will guarantee flushness, but so will adjusting that prefab...
         newBlockPosition.y += (newGroundScript.PlacementOffset.y); //account for prefab placement decision.
@@ -310,7 +310,7 @@ public class MasterControllerScript : MonoBehaviour {
         if (iBlockID == 1 && LastPlacedBlock != null) {//mine trigger - needs to be placed on prior block.
 			HurtTrigger tempCagedEnemy = LastPlacedBlock.GetComponentInChildren<HurtTrigger>();
 			if (tempCagedEnemy == null) {
-				GameObject mineWarningPrefab = (GameObject) Instantiate(Resources.Load ("MineWarning")) as GameObject;
+				GameObject mineWarningPrefab = Instantiate(Resources.Load ("MineWarning")) as GameObject;
                 Vector3 newPosit = newBlockPosition;
                 newPosit.y += .75f;
                 mineWarningPrefab.transform.position = newPosit;
@@ -337,7 +337,7 @@ public class MasterControllerScript : MonoBehaviour {
             case 4: prefabName="building_puppies"; break;
             default: break;
         }
-        GameObject newBuilding = (GameObject) Instantiate(Resources.Load (prefabName)) as GameObject;
+        GameObject newBuilding = Instantiate(Resources.Load (prefabName)) as GameObject;
         Vector3 newPosit = newBlockPosition;
         newPosit.y += 1.25f;
         newBuilding.transform.position = newPosit;
@@ -348,7 +348,7 @@ public class MasterControllerScript : MonoBehaviour {
 
     private void SpawnActor(string creatureName, Vector3 newBlockPosition, float yOffset)
     {
-        var creature = (GameObject) Instantiate(Resources.Load (creatureName)) as GameObject;
+        var creature = Instantiate(Resources.Load (creatureName)) as GameObject;
         Vector3 newPosit = newBlockPosition;
         newPosit.y += yOffset;
         creature.transform.position = newPosit;
@@ -415,7 +415,7 @@ public class MasterControllerScript : MonoBehaviour {
     /// </summary>
     private void MakeBoss()
     {
-        GameObject theBossNose = (GameObject)Instantiate(Resources.Load("boss_nose")) as GameObject;
+        GameObject theBossNose = Instantiate(Resources.Load("boss_nose")) as GameObject;
         // The nose is placed in fixed world coordinates. Body columns start 3 units behind it and
         // are spaced 4 apart.
         theBossNose.transform.position = new Vector3(30f, 3f, -1f);
@@ -447,35 +447,35 @@ public class MasterControllerScript : MonoBehaviour {
     private GameObject MakeBossBody(Vector3 vLoc, GameObject nose, bool bBottomPart = false)
     {
         // The upper bound is exclusive, so the variant suffix is 1 to 3.
-        GameObject bossBody = (GameObject)Instantiate(Resources.Load("boss_body_0" + Random.Range(1, 4))) as GameObject;
+        GameObject bossBody = Instantiate(Resources.Load("boss_body_0" + Random.Range(1, 4))) as GameObject;
         bossBody.transform.position = vLoc;
         bossBody.transform.parent = nose.transform;
         // Every body segment gets four attachments, two above and two below its centre. Bottom
         // segments swap the lower turrets for bomb hatches.
-        BossNose bossNoseScript = nose.GetComponent<BossNose>() as BossNose;
+        BossNose bossNoseScript = nose.GetComponent<BossNose>();
         //place turrets and hatches per body
         GameObject tempGun = null;
-        tempGun = (GameObject)Instantiate(Resources.Load("boss_turret")) as GameObject;
+        tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;
         tempGun.transform.position = new Vector3(vLoc.x - 1.5f, vLoc.y + 0.5f, -1.5f);
         bossNoseScript.AttachGunToMe(tempGun);
-        tempGun = (GameObject)Instantiate(Resources.Load("boss_turret")) as GameObject;
+        tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;
         tempGun.transform.position = new Vector3(vLoc.x + 1.5f, vLoc.y + 0.5f, -1.5f);
         bossNoseScript.AttachGunToMe(tempGun);
         if (bBottomPart)
         {
-            tempGun = (GameObject)Instantiate(Resources.Load("boss_bomb_hatch")) as GameObject;
+            tempGun = Instantiate(Resources.Load("boss_bomb_hatch")) as GameObject;
             tempGun.transform.position = new Vector3(vLoc.x - 1.5f, vLoc.y - 0.5f, -1.5f);
             bossNoseScript.AttachGunToMe(tempGun);
-            tempGun = (GameObject)Instantiate(Resources.Load("boss_bomb_hatch")) as GameObject;
+            tempGun = Instantiate(Resources.Load("boss_bomb_hatch")) as GameObject;
             tempGun.transform.position = new Vector3(vLoc.x + 1.5f, vLoc.y - 0.5f, -1.5f);
             bossNoseScript.AttachGunToMe(tempGun);
         }
         else
         {
-            tempGun = (GameObject)Instantiate(Resources.Load("boss_turret")) as GameObject;
+            tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;
             tempGun.transform.position = new Vector3(vLoc.x - 1.5f, vLoc.y - 0.5f, -1.5f);
             bossNoseScript.AttachGunToMe(tempGun);
-            tempGun = (GameObject)Instantiate(Resources.Load("boss_turret")) as GameObject;
+            tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;
             tempGun.transform.position = new Vector3(vLoc.x + 1.5f, vLoc.y - 0.5f, -1.5f);
             bossNoseScript.AttachGunToMe(tempGun);
         }

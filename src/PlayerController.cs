@@ -635,7 +635,7 @@ public class PlayerController : MonoBehaviour
         }
         else
         {
-            GameObject dblJump = Instantiate(DoubleJumpParticle) as GameObject;
+            GameObject dblJump = Instantiate(DoubleJumpParticle);
             dblJump.transform.position = transform.position;
             Destroy(dblJump, 1);
             // The second jump uses 60% of the boosted force.
@@ -661,7 +661,7 @@ public class PlayerController : MonoBehaviour
                     fPeachFloatTimeRemaining -= Time.deltaTime;
                     if (boundPeachFloatParticle == null)
                     {
-                        boundPeachFloatParticle = Instantiate(PeachFloatParticle) as GameObject;
+                        boundPeachFloatParticle = Instantiate(PeachFloatParticle);
                         boundPeachFloatParticle.transform.position = transform.position;
                         boundPeachFloatParticle.transform.parent = transform;
 

@@ -86,7 +86,7 @@ public class Projectile : MonoBehaviour
     {
         if (ParticleOnImpact != null)
         {
-            GameObject impact = Instantiate(ParticleOnImpact) as GameObject;            
+            GameObject impact = Instantiate(ParticleOnImpact);            
             impact.transform.position = transform.position;
             Destroy(impact, 2);
         }

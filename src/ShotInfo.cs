@@ -89,7 +89,7 @@ public class ShotInfo
 
 
 
-            GameObject newBullet = Object.Instantiate(ProjectileToFire) as GameObject;
+            GameObject newBullet = Object.Instantiate(ProjectileToFire);
             newBullet.transform.position = vOrigin;
             Projectile pj = newBullet.GetComponent<Projectile>();
             // Physics projectiles ignore the passed direction and speed; they use their own
