@@ -66,9 +66,9 @@ public class EnemyController : MonoBehaviour
 		}
 	}
 	
-	public void SetMaxHealth(float i)
+	public void SetMaxHealth(float fHealth)
 	{
-		Health = i;
+		Health = fHealth;
 		m_health = Health;
 	}
 	
@@ -130,12 +130,12 @@ public class EnemyController : MonoBehaviour
 			//see if the player's in range
 			if (transform.position.x < 12)
 			{
-				// Firing range grows with the speed multiplier, e.g. a multiplier of 2 gives 12 +
+				// Shot speed grows with the speed multiplier, e.g. a multiplier of 2 gives 12 +
 				// 7 = 19.
-				float xoffset = 12;
-				xoffset += 3.5f*mcs.GetEnemySpeedMultiplier();
+				float fShotSpeed = 12;
+				fShotSpeed += 3.5f*mcs.GetEnemySpeedMultiplier();
 				//fire if ready!
-				Attacks[i].TryFire(transform.position, Vector2.zero,  xoffset );
+				Attacks[i].TryFire(transform.position, Vector2.zero,  fShotSpeed );
 			}
 		}
 	}

@@ -88,10 +88,10 @@ public class GroundBlockMovementScript : MonoBehaviour
 		sr.sprite = BombedOutSprite;
 		
 		//play an ANIM?
-		GameObject me = Instantiate(Resources.Load("MineExplosion")) as GameObject;
-		me.transform.position = transform.position;
+		GameObject mineExplosion = Instantiate(Resources.Load("MineExplosion")) as GameObject;
+		mineExplosion.transform.position = transform.position;
 		// Parented so the explosion and the hurt trigger scroll along with the block.
-		me.transform.parent = transform;
+		mineExplosion.transform.parent = transform;
 		
 		//hurt us, damnit!
 		GameObject hurt = Instantiate(Resources.Load("BombedOutHurtTrigger")) as GameObject;

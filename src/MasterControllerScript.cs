@@ -308,8 +308,8 @@ public class MasterControllerScript : MonoBehaviour {
         // mine block gets a warning only when the block before it has no HurtTrigger child. Block
         // ID 2 never gets a warning.
         if (iBlockID == 1 && LastPlacedBlock != null) {//mine trigger - needs to be placed on prior block.
-			HurtTrigger tempCagedEnemy = LastPlacedBlock.GetComponentInChildren<HurtTrigger>();
-			if (tempCagedEnemy == null) {
+			HurtTrigger priorHurtTrigger = LastPlacedBlock.GetComponentInChildren<HurtTrigger>();
+			if (priorHurtTrigger == null) {
 				GameObject mineWarningPrefab = Instantiate(Resources.Load ("MineWarning")) as GameObject;
                 Vector3 newPosit = newBlockPosition;
                 newPosit.y += .75f;
@@ -398,12 +398,12 @@ public class MasterControllerScript : MonoBehaviour {
         // The returned value is a threshold for Random.value, not a chance. The real ally chance
         // is 1 minus it: 10% with up to 3 attached allies, 5% with 4 to 10, and 2% with more than
         // 10.
-        int num = playerScript.listAttachedAllies.Count;
-        if (num > 10)
+        int iNumAttachedAllies = playerScript.listAttachedAllies.Count;
+        if (iNumAttachedAllies > 10)
         {
             return .98f;
         }
-        else if (num > 3)
+        else if (iNumAttachedAllies > 3)
         {
             return .95f;
         }
@@ -1040,12 +1040,12 @@ public class MasterControllerScript : MonoBehaviour {
         {//SPIKE WALL
             // The tank threshold falls 0.04 per wave past 7. Wave 10 gives 0.85 - 0.12 = 0.73.
             // Wave 21 would give 0.29, so the floor of 0.3 applies from wave 21 on.
-            float foo = 0.85f - 0.04f * (iWhatWaveIsIt - 7);
-            if (foo < .3f)
+            float fTankThreshold = 0.85f - 0.04f * (iWhatWaveIsIt - 7);
+            if (fTankThreshold < .3f)
             {
-                foo = .3f;
+                fTankThreshold = .3f;
             }
-            if (Random.value > foo)//tank spawn threshold drops by 4% per level past the 7th, down to 30%
+            if (Random.value > fTankThreshold)//tank spawn threshold drops by 4% per level past the 7th, down to 30%
             {
                 bTank = true;
             }

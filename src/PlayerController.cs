@@ -480,7 +480,7 @@ public class PlayerController : MonoBehaviour
         }
 
         // Sideways offset changes by 1 unit per second of held input.
-        float fMaxFallSpeed = 1;
+        float fSidewaysSpeed = 1;
 
         // The rest of this is input & conrol stuff
         if ( mcs.bAttractScreen )
@@ -502,13 +502,13 @@ public class PlayerController : MonoBehaviour
 
         if (Input.GetKey(KeyCode.RightArrow))
         {
-            fDeltaFromCenter += fMaxFallSpeed * Time.deltaTime;
+            fDeltaFromCenter += fSidewaysSpeed * Time.deltaTime;
             bIdle = false;
         }
 
         if (Input.GetKey(KeyCode.LeftArrow))
         {
-            fDeltaFromCenter -= fMaxFallSpeed * Time.deltaTime;
+            fDeltaFromCenter -= fSidewaysSpeed * Time.deltaTime;
             bIdle = false;
         }
 
@@ -542,7 +542,7 @@ public class PlayerController : MonoBehaviour
         {
             if (fDeltaFromCenter > 0)
             {
-                fDeltaFromCenter -= Time.deltaTime * fMaxFallSpeed * 0.5f;
+                fDeltaFromCenter -= Time.deltaTime * fSidewaysSpeed * 0.5f;
                 if (fDeltaFromCenter < 0)
                 {
                     fDeltaFromCenter = 0f;
@@ -551,7 +551,7 @@ public class PlayerController : MonoBehaviour
             if (fDeltaFromCenter < 0)
             {
 
-                fDeltaFromCenter += Time.deltaTime * fMaxFallSpeed * 0.5f;
+                fDeltaFromCenter += Time.deltaTime * fSidewaysSpeed * 0.5f;
                 if (fDeltaFromCenter > 0)
                 {
                     fDeltaFromCenter = 0f;

@@ -22,7 +22,7 @@ public class WaveInfoManager : MonoBehaviour
         // This is the player's own style object, changed here and restored at the end. Text colour
         // is not saved and is always reset to white.
         GUIStyle fontStyle = playerScript.fontStyle;
-        int defaultFont = fontStyle.fontSize;
+        int defaultFontSize = fontStyle.fontSize;
         TextAnchor defaultAlign = fontStyle.alignment;
 
         fontStyle.alignment = TextAnchor.UpperCenter;
@@ -121,7 +121,7 @@ public class WaveInfoManager : MonoBehaviour
             GUI.Label(new Rect(0, 100, Screen.width, 40), "WAVE " + mcs.iWhatWaveIsIt, fontStyle);
         }
 
-        playerScript.fontStyle.fontSize = defaultFont;
+        playerScript.fontStyle.fontSize = defaultFontSize;
         playerScript.fontStyle.normal.textColor = Color.white;
         playerScript.fontStyle.alignment = defaultAlign;
 
