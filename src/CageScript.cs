@@ -88,8 +88,7 @@ public class CageScript : EnemyFloating
 
     public override void OnCollisionEnter2D(Collision2D other)
     {
-        PlayerController pc = null;
-        pc = other.gameObject.GetComponent<PlayerController>();
+        PlayerController pc = other.gameObject.GetComponent<PlayerController>();
         if (pc != null)
         {
             Rigidbody2D playerRB = pc.GetComponent<Rigidbody2D>();

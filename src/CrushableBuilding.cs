@@ -74,7 +74,6 @@ public class CrushableBuilding : MonoBehaviour
             other.gameObject.layer == LayerMask.NameToLayer("PlayerProjectile"))
         {
             Debug.LogWarning("Shot or player'd!!");
-            Projectile pc = other.GetComponent<Projectile>();
         }
     }
 }

@@ -29,7 +29,7 @@ public class InGameTextScript : MonoBehaviour {
 			//fade it out
 			Color c = tm.color;
 			// Alpha falls from 1 to 0 over the last second.
-			c.a = fLifeTime/1;
+			c.a = fLifeTime;
 			tm.color = c;
 		}
 		

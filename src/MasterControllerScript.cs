@@ -454,8 +454,7 @@ public class MasterControllerScript : MonoBehaviour {
         // segments swap the lower turrets for bomb hatches.
         BossNose bossNoseScript = nose.GetComponent<BossNose>();
         //place turrets and hatches per body
-        GameObject tempGun = null;
-        tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;
+        GameObject tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;
         tempGun.transform.position = new Vector3(vLoc.x - 1.5f, vLoc.y + 0.5f, -1.5f);
         bossNoseScript.AttachGunToMe(tempGun);
         tempGun = Instantiate(Resources.Load("boss_turret")) as GameObject;

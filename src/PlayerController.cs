@@ -416,7 +416,7 @@ public class PlayerController : MonoBehaviour
         if (!IsDead())
         {
             // Falling below y = -5 puts the player back at y = 2 instead of killing it.
-            if (transform.position.y < -(5f))
+            if (transform.position.y < -5f)
             {
                 Vector3 vPos = transform.position;
                 vPos.y = 2f;
