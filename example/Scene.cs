@@ -1,4 +1,4 @@
-// Stands in for the Unity scene and prefab assets (shared/SCENE.md): builds them in code, with blank
+// Stands in for the Unity scene and prefab assets: builds them in code, with blank
 // named placeholder art, the layers and the collision matrix.
 using System;
 using System.Collections.Generic;

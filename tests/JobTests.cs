@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One short test for each job in shared/JOBS.md.</summary>
+/// <summary>One short test for each job of the game.</summary>
 public class JobTests
 {
     static string Run(params string[] args)
