@@ -87,7 +87,8 @@ namespace UnityEngine
             foreach (var b in go.components.OfType<MonoBehaviour>().ToList()) Call(b, message, arg);
         }
 
-        // Message methods are found by name, public or private, inherited or not; disabled behaviours are skipped.
+        // Message methods are found by name, public or private, inherited or not, once for each type and message;
+        // disabled behaviours are skipped.
         static void Call(MonoBehaviour b, string message, params object[] args)
         {
             if (b.destroyed || !b.enabled) return;
@@ -96,9 +97,9 @@ namespace UnityEngine
             {
                 for (var t = b.GetType(); m == null && t != typeof(MonoBehaviour); t = t.BaseType)
                     m = t.GetMethod(message, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                methods[key] = m;
+                methods[key] = m = m?.GetParameters().Length == args.Length ? m : null;
             }
-            if (m == null || m.GetParameters().Length != args.Length) return;
+            if (m == null) return;
             try { m.Invoke(b, args); }
             catch (TargetInvocationException e) { Debug.LogError(e.InnerException); }
         }
