@@ -45,7 +45,7 @@ static class Play
 
     public static GameObject Place(GameObject prefab, float x, float y)
     {
-        var go = (GameObject)UnityEngine.Object.Instantiate(prefab);
+        var go = UnityEngine.Object.Instantiate(prefab);
         go.transform.position = new Vector3(x, y, 0);
         return go;
     }

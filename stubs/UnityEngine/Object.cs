@@ -27,8 +27,6 @@ namespace UnityEngine
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Host.scene.Cast<Object>().Concat(Host.scene.SelectMany(g => g.components)).OfType<T>().ToArray();
 
-        public static Object Instantiate(Object original) => Instantiate<Object>(original);
-
         /// <summary>Clones a GameObject with its children and components, as Unity does.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
