@@ -22,7 +22,7 @@ public static class Scene
     {
         var go = new GameObject(name) { layer = LayerMask.NameToLayer(layer) };
         go.transform.parent = parent;
-        go.transform.position = new Vector3(x, y, 0) + (parent != null ? parent.position : Vector3.zero);
+        go.transform.localPosition = new Vector3(x, y, 0);
         Add<SpriteRenderer>(go, r => r.sprite = Art(name));
         return go;
     }
