@@ -80,7 +80,9 @@ namespace UnityEngine
             if (reload) Rebuild();
         }
 
-        static List<MonoBehaviour> Behaviours() => scene.SelectMany(g => g.components).OfType<MonoBehaviour>().ToList();
+        internal static IEnumerable<Component> Components() => scene.SelectMany(g => g.components);
+
+        static List<MonoBehaviour> Behaviours() => Components().OfType<MonoBehaviour>().ToList();
 
         internal static void Send(GameObject go, string message, object arg)
         {

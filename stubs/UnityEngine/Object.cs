@@ -25,7 +25,7 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t = 0f) => Host.Destroy(obj, t);
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
-            Host.scene.Cast<Object>().Concat(Host.scene.SelectMany(g => g.components)).OfType<T>().ToArray();
+            Host.scene.Cast<Object>().Concat(Host.Components()).OfType<T>().ToArray();
 
         /// <summary>Clones a GameObject with its children and components, as Unity does.</summary>
         public static T Instantiate<T>(T original) where T : Object

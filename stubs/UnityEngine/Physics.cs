@@ -70,7 +70,7 @@ namespace UnityEngine
         static bool Collide(Collider2D a, Collider2D b) => !ignored.Contains(a.gameObject.layer * 32 + b.gameObject.layer);
 
         static IEnumerable<Collider2D> Colliders() =>
-            Host.scene.SelectMany(g => g.components).OfType<Collider2D>().Where(c => c.enabled).ToList();
+            Host.Components().OfType<Collider2D>().Where(c => c.enabled).ToList();
 
         static bool Overlap(Bounds a, Vector3 min, Vector3 max, float slack) =>
             a.min.x <= max.x + slack && a.max.x >= min.x - slack && a.min.y <= max.y + slack && a.max.y >= min.y - slack;
@@ -93,7 +93,7 @@ namespace UnityEngine
         {
             // Each collider with the body that carries it, found once a step.
             var colliders = Colliders().Select(c => (c, body: c.Body)).ToList();
-            foreach (var body in Host.scene.SelectMany(g => g.components).OfType<Rigidbody2D>().Where(b => !b.isKinematic).ToList())
+            foreach (var body in Host.Components().OfType<Rigidbody2D>().Where(b => !b.isKinematic).ToList())
             {
                 body.velocity.y += Gravity * body.gravityScale * Time.deltaTime;
                 var box = body.GetComponent<Collider2D>();
